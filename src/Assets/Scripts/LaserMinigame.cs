@@ -288,10 +288,10 @@ public class LaserMinigame : NetworkBehaviour
     void ApplyLeaderboardEntry() {
         List<LobbyLeaderboard.PlayerPlacement> playerPlacements = new List<LobbyLeaderboard.PlayerPlacement>();
         List<LaserHitted> LaserHittedPlayer = FindObjectsOfType<LaserHitted>().ToList();
-        LaserHittedPlayer.Sort((a, b) => a.timeSurvived > b.timeSurvived?1:-1);
+        LaserHittedPlayer.Sort((a, b) => a.timeSurvived > b.timeSurvived?-1:1);
         int i = 1;
         foreach(LaserHitted laserHitted in LaserHittedPlayer) {
-            playerPlacements.Add(new LobbyLeaderboard.PlayerPlacement(i,laserHitted.connectionToClient.connectionId));
+            playerPlacements.Add(new LobbyLeaderboard.PlayerPlacement(i++,laserHitted.connectionToClient.connectionId));
         }
         LobbyLeaderboard.instance.AddLeaderboardEntry(SceneManager.GetActiveScene(), playerPlacements.ToArray());
     }

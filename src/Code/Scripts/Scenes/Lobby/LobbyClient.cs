@@ -1,0 +1,9 @@
+using Mirror;
+
+public class LobbyClient : NetworkBehaviour
+{
+    [Server]
+    public void ChangeSceneFromServer(string scene) {
+        NetworkManager.singleton.ServerChangeScene(scene);
+    }
+}

@@ -1,0 +1,4 @@
+public static class SCENES
+{
+    public const string LOBBY_RUNNING = "LobbyRunning";
+}
