@@ -1,5 +1,4 @@
-// The start: does Unity's part for the laser minigame scene (its objects, animation events and physics contacts) and
-// plays one whole minigame of three players.
+// The start: does Unity's part for the laser minigame scene and plays one whole minigame of three players.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -30,16 +29,13 @@ public static class Program
 
     public static void Main() {
         Build(false);
-        for (float end = Time.time + 300; SceneManager.GetActiveScene().name != SCENES.LOBBY_RUNNING && Time.time < end;) {
+        while (SceneManager.GetActiveScene().name != SCENES.LOBBY_RUNNING && Time.time < 300) {
             Step();
         }
         for (int i = 0; i < 80; i++) {
             Step();
         }
-        Console.WriteLine("Leaderboard: " + string.Join(", ", LobbyLeaderboard.instance.entries["LaserJumping"].ToList()));
-        foreach (Text[] row in rows) {
-            Console.WriteLine("End screen: " + string.Join("  ", row.Select(t => t.text)));
-        }
+        Console.WriteLine("Leaderboard: " + string.Join(", ", LobbyLeaderboard.instance.entries["LaserJumping"]));
         foreach (Achievement achievement in Object.FindObjectsOfType<Achievement>()) {
             Console.WriteLine($"{achievement.gameObject.name}'s achievements: {string.Join(", ", achievement.unlocked)}");
         }
@@ -58,11 +54,9 @@ public static class Program
         GameObject gameMaster = new GameObject("PolypeerGameMaster");
         gameMaster.AddComponent<Animator>();
         countdownText = new GameObject("Countdown").AddComponent<Text>();
-        GameObject game = new GameObject("LaserMinigame");
         map = new GameObject("Map");
-        string sequences = Path.Combine(AppContext.BaseDirectory, "Assets", "LaserSequences");
-        minigame = Set(game.AddComponent<LaserMinigame>(),
-            "Files", Directory.GetFiles(sequences).Select(f => new TextAsset(File.ReadAllText(f))).ToArray(),
+        minigame = Set(new GameObject("LaserMinigame").AddComponent<LaserMinigame>(),
+            "Files", Directory.GetFiles(AppContext.BaseDirectory + "Assets/LaserSequences").Select(f => new TextAsset(File.ReadAllText(f))).ToArray(),
             "LaserPrefab", laser, "LaserRendererPrefabs", new[] { new GameObject("Beam", true), new GameObject("Wave", true) },
             "HorizontalLaserArcs", watched.Take(1).ToArray(), "VerticalLaserArcs", watched.Skip(1).Take(1).ToArray(),
             "HorizontalLaser", watched[2], "VerticalLaser", watched[3], "skipAnimation", skipAnimation,
@@ -75,7 +69,7 @@ public static class Program
         mapAnimation.MainCamera = mainCamera;
         mapAnimation.AnimationCamera = new GameObject("AnimationCamera") { tag = "MainCamera" };
         mapAnimation.PolypeerGameMaster = gameMaster;
-        mapAnimation.LaserMinigameGameObject = game;
+        mapAnimation.LaserMinigameGameObject = minigame.gameObject;
         rows = new Text[Names.Length][];
         bodies = new LaserHitted[Names.Length];
         LaserMinigameLeaderboardRow[] rowComponents = new LaserMinigameLeaderboardRow[Names.Length];
@@ -112,9 +106,13 @@ public static class Program
         string state = map.GetComponent<Animator>().state;
         if (state != animatorState) {
             animatorState = state;
-            string events = state == "LaserMinigameMapAnimationStart" ? IntroEvents : "PlayEndCutScene SwitchSceneToLobby";
-            foreach (string[] call in events.Split(' ').Select(e => e.Split(':'))) {
+            bool intro = state == "LaserMinigameMapAnimationStart";
+            foreach (string[] call in (intro ? IntroEvents : "PlayEndCutScene SwitchSceneToLobby").Split(' ').Select(e => e.Split(':'))) {
                 map.SendMessage(call[0], call.Length > 1 ? int.Parse(call[1]) : null);
+            }
+            if (!intro) {
+                Print(SceneManager.GetActiveScene().name + " loaded");
+                new GameObject("Lobby").AddComponent<LobbyOnReturnCodeExecution>();
             }
         }
         foreach (GameObject laser in GameObject.FindGameObjectsWithTag("Laser")) {
@@ -141,14 +139,11 @@ public static class Program
             Print(change);
         }
         status = now;
-        if (SceneManager.GetActiveScene().name == SCENES.LOBBY_RUNNING && Object.FindObjectOfType<LobbyOnReturnCodeExecution>() == null) {
-            Print("lobby loaded");
-            new GameObject("Lobby").AddComponent<LobbyOnReturnCodeExecution>();
-        }
     }
 
     private static string[] Status() {
-        return watched.Select(o => o.name + (o.activeSelf ? " on" : " off")).Concat(bodies.Select(b => b.gameObject.name + (b.hitted_sync ? " hit" : " in"))).ToArray();
+        return watched.Select(o => o.name + (o.activeSelf ? " on" : " off")).Concat(bodies.Select(b => b.gameObject.name + (b.hitted_sync ? " hit" : " in")))
+            .Concat(rows.Select(row => "end screen: " + string.Join("  ", row.Select(t => t.text)))).ToArray();
     }
 
     private static void Print(string text) {

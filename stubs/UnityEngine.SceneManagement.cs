@@ -16,9 +16,8 @@ public static class SceneManager
         return active;
     }
 
-    // Destroys every scene object not kept by DontDestroyOnLoad.
     public static void LoadScene(string sceneName) {
-        foreach (GameObject obj in Engine.scene.Except(Engine.kept).ToArray()) {
+        foreach (GameObject obj in Engine.scene.Where(g => !g.kept).ToArray()) {
             Object.Destroy(obj);
         }
         active = new Scene { name = sceneName };

@@ -22,11 +22,10 @@ public class HeaderAttribute : Attribute
 public static class Engine
 {
     internal static readonly List<GameObject> scene = new List<GameObject>();
-    internal static readonly HashSet<GameObject> kept = new HashSet<GameObject>();
     internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
     private static readonly string[] messages = { "Awake", "Start", "Update" };
 
-    // One frame: Awake for behaviours new to the scene, Start once each, Update, then the coroutines whose wait is over.
+    // Awake for behaviours new to the scene, Start once each, Update, then the coroutines whose wait is over.
     public static void Frame(float deltaTime) {
         Time.deltaTime = deltaTime;
         Time.time += deltaTime;
@@ -46,8 +45,8 @@ public static class Engine
     }
 
     internal static void Call(Component target, string method, object value) {
-        BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-        target.GetType().GetMethod(method, flags)?.Invoke(target, value == null ? null : new[] { value });
+        target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(
+            target, value == null ? null : new[] { value });
     }
 }
 
@@ -79,7 +78,7 @@ public class Object
     }
 
     public static void DontDestroyOnLoad(GameObject target) {
-        Engine.kept.Add(target);
+        target.kept = true;
     }
 
     public static T[] FindObjectsOfType<T>() {
@@ -96,6 +95,7 @@ public class GameObject : Object
     internal readonly List<Component> components = new List<Component>();
     public Transform transform { get; } = new Transform();
     public string tag;
+    internal bool kept;
     public bool activeSelf { get; private set; } = true;
 
     // A prefab is an asset, not a scene object: nothing updates or finds it.
@@ -248,10 +248,8 @@ public static class Debug
 
 public static class JsonUtility
 {
-    private static readonly JsonSerializerOptions options = new JsonSerializerOptions { IncludeFields = true };
-
     public static T FromJson<T>(string json) {
-        return JsonSerializer.Deserialize<T>(json, options);
+        return JsonSerializer.Deserialize<T>(json, new JsonSerializerOptions { IncludeFields = true });
     }
 }
 
@@ -268,16 +266,14 @@ public struct Vector3
     public static Vector3 zero => new Vector3(0, 0, 0);
     public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z);
 
-    public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
     public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
-    public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
     public static bool operator ==(Vector3 a, Vector3 b) => (a - b).magnitude < 1e-5f;
     public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
 
     public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta) {
         Vector3 way = target - current;
-        float distance = way.magnitude;
-        return distance <= maxDistanceDelta ? target : current + way * (maxDistanceDelta / distance);
+        float part = maxDistanceDelta / way.magnitude;
+        return way.magnitude <= maxDistanceDelta ? target : new Vector3(current.x + way.x * part, current.y + way.y * part, current.z + way.z * part);
     }
 
     public override string ToString() => $"({x:0.00}, {y:0.00}, {z:0.00})";

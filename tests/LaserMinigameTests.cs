@@ -9,8 +9,7 @@ using Xunit;
 public class LaserMinigameTests
 {
     private static readonly string output = Play();
-    private static readonly string scene = SceneManager.GetActiveScene().name;
-    private static readonly int bodiesLeft = GameObject.FindGameObjectsWithTag("LaserJumpingPlayer").Length;
+    private static readonly (string, int) lobby = (SceneManager.GetActiveScene().name, GameObject.FindGameObjectsWithTag("LaserJumpingPlayer").Length);
 
     private static string Play() {
         StringWriter writer = new StringWriter();
@@ -46,12 +45,12 @@ public class LaserMinigameTests
 
     [Fact]
     public void EndScreenShowsARowPerPlayer() {
-        Assert.Matches(@"End screen: 1  CAROL  00:4.\...\nEnd screen: 2  BOB  .*\nEnd screen: 3  ALICE  ", output);
+        Assert.Matches(@"end screen: 1  CAROL  00:4.\...\n.*end screen: 2  BOB  .*\n.*end screen: 3  ALICE  ", output);
     }
 
     [Fact]
     public void PlayersReturnToTheLobbyWithoutTheirBodies() {
-        Assert.Equal((SCENES.LOBBY_RUNNING, 0), (scene, bodiesLeft));
+        Assert.Equal((SCENES.LOBBY_RUNNING, 0), lobby);
     }
 
     [Fact]

@@ -5,8 +5,6 @@ public class CustomAudioSource : MonoBehaviour
 {
     [SerializeField]
     private AudioSource source;
-    [SerializeField]
-    private float fadeOutTime = 1f;
 
     public void Play() {
         source.Play();
@@ -23,7 +21,7 @@ public class CustomAudioSource : MonoBehaviour
     private IEnumerator FadeOutVolume() {
         float volume = source.volume;
         while (source.volume > 0) {
-            source.volume -= volume * Time.deltaTime / fadeOutTime;
+            source.volume -= volume * Time.deltaTime;
             yield return null;
         }
         Stop();
