@@ -26,6 +26,7 @@ public class LaserMinigameTests
     public void RoundsPlaySequencesOfTheirBandAndEndByCountdownOrWhenEveryPlayerIsHit() {
         string rounds = string.Join(" ", Regex.Matches(output, @", difficulty \d|ends: \w+").Select(m => m.Value));
         Assert.Equal(", difficulty 1 ends: countdown , difficulty 3 ends: countdown , difficulty 3 ends: every , difficulty 3 ends: countdown , difficulty 5 ends: countdown", rounds);
+        Assert.Equal(At("round 1 starts") + 10, At("round 1 ends"), 0.1);
         Assert.Equal(At("round 3 ends") + 11, At("round 4 starts"), 0.2);
     }
 
