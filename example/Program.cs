@@ -44,7 +44,7 @@ public static class Program
     public static void Build(bool skipAnimation) {
         SceneManager.LoadScene("LaserJumping");
         NetworkServer.active = true;
-        new GameObject("Lobby").AddComponent<LobbyLeaderboard>();
+        new GameObject("Lobby").AddComponent<LobbyLeaderboard>().gameObject.AddComponent<NetworkIdentity>();
         new GameObject("Scene").AddComponent<PlayersReadyForMinigameStart>();
         GameObject laser = new GameObject("Laser", true) { tag = "Laser" };
         laser.AddComponent<Laser>();

@@ -215,7 +215,7 @@ public class LaserMinigame : NetworkBehaviour
                         return;
                     
                     }
-                    NetworkIdentity identity=FindObjectsOfType<NetworkIdentity>().Where(a => a.connectionToClient.connectionId == conid).First();
+                    NetworkIdentity identity=FindObjectsOfType<NetworkIdentity>().Where(a => a.connectionToClient?.connectionId == conid).FirstOrDefault();
                     try {
                         identity.gameObject.GetComponent<Achievement>().InitAchievementProcedure(achievement);
                     }catch(Exception e) {
