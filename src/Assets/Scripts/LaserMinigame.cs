@@ -14,7 +14,7 @@ public class LaserMinigame : NetworkBehaviour
     [SyncVar]
     private int readyUpCount=0;
 
-    [HeaderAttribute("Laser Sequences")]
+    [Header("Laser Sequences")]
     [SerializeField]
     private TextAsset[] Files;
     public LaserMinigameSquence[] LaserMinigameSquences { get; private set; }
@@ -27,7 +27,7 @@ public class LaserMinigame : NetworkBehaviour
     [SyncVar]
     public int currentNumberOfPlayedSequence = 0;
 
-    [HeaderAttribute("Laser Prefabs")]
+    [Header("Laser Prefabs")]
     [SerializeField]
     private GameObject LaserPrefab;
     private GameObject LaserParentObject;
@@ -64,21 +64,21 @@ public class LaserMinigame : NetworkBehaviour
         new Tuple<Vector3,Vector3,Vector3>(RIGHT_BOTTOM,LEFT_BOTTOM,RIGHT_TOP)
     };
 
-    [HeaderAttribute("Animation")]
+    [Header("Animation")]
     [SerializeField]
     private bool skipAnimation;
     [SerializeField]
     private Animator startAnimatiorComponent;
-    [HeaderAttribute("Camera")]
+    [Header("Camera")]
     [SerializeField]
     private GameObject MainCamera;
-    [HeaderAttribute("Music")]
+    [Header("Music")]
     [SerializeField]
     private CustomAudioSource IntroMusic;
-    [HeaderAttribute("Music")]
+    [Header("Music")]
     [SerializeField]
     private CustomAudioSource BackgroundMusic;
-    [HeaderAttribute("RequiredReferences")]
+    [Header("RequiredReferences")]
     [SerializeField]
     private DigitalTimerCountdown countdown;
 
