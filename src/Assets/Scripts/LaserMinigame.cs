@@ -127,7 +127,7 @@ public class LaserMinigame : NetworkBehaviour
         countdown.currentTime = sequence.total_time;
         if (isServer) {
             foreach (var _laserData in sequence.lasers) {
-                coroutinesToEnd.Add(StartCoroutine(InstantiateLaser2(_laserData)));
+                coroutinesToEnd.Add(StartCoroutine(InstantiateLaser(_laserData)));
             }
         }
 
@@ -164,13 +164,13 @@ public class LaserMinigame : NetworkBehaviour
         ToggleObjects(arcs, false);
     }
     [Server]
-    IEnumerator InstantiateLaser2(Laser._LaserData laserData) {
+    IEnumerator InstantiateLaser(Laser._LaserData laserData) {
         yield return new WaitForSeconds(laserData.spawn.time);
-        GameObject _LaserPrefab = Instantiate(LaserPrefab);   
-        Laser laser = _LaserPrefab.GetComponent<Laser>();
+        GameObject laserObject = Instantiate(LaserPrefab);   
+        Laser laser = laserObject.GetComponent<Laser>();
         laser.Init(laserData);
-        _LaserPrefab.transform.rotation = laser.RotationQuaternion;
-        NetworkServer.Spawn(_LaserPrefab);
+        laserObject.transform.rotation = laser.RotationQuaternion;
+        NetworkServer.Spawn(laserObject);
 
     }
     
