@@ -113,8 +113,7 @@ public class LaserMinigame : NetworkBehaviour
     private int selectLaserSequence(Func<LaserMinigameSquence,bool> filter) {
         List<int> pos=new List<int>();
         for (int i = 0; i < LaserMinigameSquences.Length;i++) {
-            LaserMinigameSquence c = LaserMinigameSquences[i];
-            if (filter(c)) {
+            if (filter(LaserMinigameSquences[i])) {
                 pos.Add(i);
             }
         }
@@ -204,8 +203,7 @@ public class LaserMinigame : NetworkBehaviour
             return;
         }
         LaserHitted[] succeededPlayers = FindObjectsOfType<LaserHitted>().Where(a => a.hitted_sync==false).ToArray();
-        int n = succeededPlayers.Length;
-        Debug.Log(n.ToString()+" players succeeded difficulty 5");
+        Debug.Log(succeededPlayers.Length.ToString()+" players succeeded difficulty 5");
         foreach(LaserHitted p in succeededPlayers) {
             int conid = p.connectionToClient.connectionId;
             LobbyOnReturnCodeExecution.OnReturnCodeExecution += () => {
